@@ -102,11 +102,11 @@ public class PseudoRandom<T, U> where T : IEnumerable<U>
 			{
 				if (i < oldCount)
 				{
-					newP[i] = p[i] - ((Count - oldCount) / Count / oldCount);
+					newP[i] = p[i] - ((float)(Count - oldCount) / Count / oldCount);
 				}
 				else
 				{
-					newP[i] = 1 / Count;
+					newP[i] = 1f / Count;
 				}
 			}
 		}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Block : MonoBehaviour
+{
+	public BoxCollider collider;
+	public Transform end;
+}
