@@ -96,7 +96,7 @@ public static class GameScene
 		var block = go.AddComponent<Block>();
 		block.collider = go.AddComponent<BoxCollider>();
 		block.collider.center = new Vector3(0f, -0.5f, (length - behind) / 2f);
-		block.collider.size = new Vector3(8f, 1f, length + behind);
+		block.collider.size = new Vector3(10f, 1f, length + behind);
 		go.AddComponent<MeshRenderer>().material = material;
 		block.end = Node("End", go.transform).transform;
 		block.end.localPosition = new Vector3(0f, 0f, length);
@@ -220,6 +220,8 @@ public static class GameScene
 		game.newLifeSound = Audio(game.gameObject, "New Life");
 		Press("Pause", gameT, game.OpenPause, 900f);
 		game.pausePopup = Popup("Pause Popup", gameT);
+		Press("Resume", game.pausePopup.transform, () => game.HidePause(true));
+		Press("Home", game.pausePopup.transform, () => { game.HidePause(false); menu.Transfer(); }, -100f);
 		game.lastChancePopup = Popup("Last Chance Popup", gameT);
 		var lastChance = game.lastChancePopup.transform;
 		game.heartRect = (RectTransform)UI("Heart", lastChance, 0f, 200f).transform;
