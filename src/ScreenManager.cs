@@ -54,7 +54,7 @@ public abstract class ScreenManager : MonoBehaviour
 		screenCanvasGroup.blocksRaycasts = false;
 		// The next screen starts showing only after this fade ends; NextScreen must already be set
 		// by Transfer.
-		screenCanvasGroup.DOFade(0, immediate ? 0 : hideTime).SetEase(Ease.Linear).OnComplete(() =>
+		screenCanvasGroup.DOFade(0, immediate ? 0 : hideTime).SetEase(Ease.Linear).SetUpdate(true).OnComplete(() =>
 		{
             AfterHide();
             NextScreen.Show();

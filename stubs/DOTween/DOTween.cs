@@ -193,9 +193,12 @@ namespace DG.Tweening
 			return t;
 		}
 
-		public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
+		public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) => Float(null, () => getter(), v => setter(v), endValue, duration);
+
+		// A float from its value when the tween starts to endValue.
+		internal static Tweener Float(object target, Func<float> getter, Action<float> setter, float endValue, float duration)
 		{
-			return Add(new Tweener(null, duration, () =>
+			return Add(new Tweener(target, duration, () =>
 			{
 				float a = getter();
 				return e => setter(a + (endValue - a) * e);
@@ -312,28 +315,9 @@ namespace DG.Tweening
 
 	public static class ShortcutExtensions
 	{
-		public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
-		{
-			return DOTween.Add(new Tweener(target, duration, () =>
-			{
-				float a = target.alpha;
-				return e => target.alpha = a + (endValue - a) * e;
-			}));
-		}
+		public static Tweener DOFade(this CanvasGroup target, float endValue, float duration) => DOTween.Float(target, () => target.alpha, v => target.alpha = v, endValue, duration);
 
-		public static Tweener DOFade(this Graphic target, float endValue, float duration)
-		{
-			return DOTween.Add(new Tweener(target, duration, () =>
-			{
-				float a = target.color.a;
-				return e =>
-				{
-					var c = target.color;
-					c.a = a + (endValue - a) * e;
-					target.color = c;
-				};
-			}));
-		}
+		public static Tweener DOFade(this Graphic target, float endValue, float duration) => DOTween.Float(target, () => target.color.a, v => target.color.a = v, endValue, duration);
 
 		public static Tweener DOScale(this Transform target, float endValue, float duration)
 		{
@@ -344,19 +328,7 @@ namespace DG.Tweening
 			}));
 		}
 
-		public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration)
-		{
-			return DOTween.Add(new Tweener(target, duration, () =>
-			{
-				float a = target.anchoredPosition.y;
-				return e =>
-				{
-					var p = target.anchoredPosition;
-					p.y = a + (endValue - a) * e;
-					target.anchoredPosition = p;
-				};
-			}));
-		}
+		public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration) => DOTween.Float(target, () => target.anchoredPosition.y, v => target.anchoredPosition = new Vector2(target.anchoredPosition.x, v), endValue, duration);
 
 		public static Tweener DOBlendableLocalRotateBy(this Transform target, Vector3 byValue, float duration)
 		{
