@@ -582,6 +582,7 @@ public class ShopManager : MonoBehaviour
 			{
 				currentOffset = 0f - clickX;
 				UpdateLayout();
+				playButton.interactable = !Items[LastSelectedItemIndex].IsLocked;
 				DOTween.To(() => currentOffset, delegate(float x)
 				{
 					currentOffset = x;
