@@ -160,7 +160,6 @@ namespace UnityEngine
 
 		public Transform parent { get => m_parent; set => SetParent(value, true); }
 		public Transform root => m_parent == null ? this : m_parent.root;
-		public int childCount => children.Count;
 		public Transform GetChild(int index) => children[index];
 		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
@@ -202,7 +201,6 @@ namespace UnityEngine
 			var l = localPosition + localRotation * Vector3.Scale(localScale, p);
 			return m_parent == null ? l : m_parent.TransformPoint(l);
 		}
-		public Vector3 TransformDirection(Vector3 v) => rotation * v;
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			var q = m_parent == null ? p : m_parent.InverseTransformPoint(p);

@@ -103,11 +103,6 @@ namespace UnityEngine
 		public Keyframe[] keys;
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
-		public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
-		{
-			float slope = (v1 - v0) / (t1 - t0);
-			return new AnimationCurve(new Keyframe(t0, v0, 0f, slope), new Keyframe(t1, v1, slope, 0f));
-		}
 		public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
 
 		// Hermite between the keys, as Unity evaluates a curve; clamped outside them.

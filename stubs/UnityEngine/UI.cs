@@ -64,7 +64,6 @@ namespace UnityEngine.Events
 	{
 		[SerializeField] List<UnityAction> calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) => calls.Add(call);
-		public void RemoveListener(UnityAction call) => calls.Remove(call);
 		public void Invoke() => calls.ToList().ForEach(c => c());
 	}
 }
