@@ -11,14 +11,16 @@ namespace UnityEngine
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
 		public static bool CheckSphere(Vector3 position, float radius, int layerMask = -1) =>
-			Colliders().Any(c => (layerMask & (1 << c.gameObject.layer)) != 0 && Vector3.Distance(c.ClosestPoint(position), position) <= radius);
+			Colliders(Components()).Any(c => (layerMask & (1 << c.gameObject.layer)) != 0 && Vector3.Distance(c.ClosestPoint(position), position) <= radius);
 
-		static List<Collider> Colliders() => Host.LiveObjects().SelectMany(g => g.components).OfType<Collider>().Where(c => c.enabled).ToList();
+		static List<Component> Components() => Host.LiveObjects().SelectMany(g => g.components).ToList();
+		static List<Collider> Colliders(List<Component> components) => components.OfType<Collider>().Where(c => c.enabled).ToList();
 
 		internal static void Step(float dt)
 		{
-			var colliders = Colliders();
-			foreach (var body in Host.LiveObjects().SelectMany(g => g.components).OfType<Rigidbody>().ToList())
+			var components = Components();
+			var colliders = Colliders(components);
+			foreach (var body in components.OfType<Rigidbody>())
 				if (body) body.Step(dt, colliders);
 		}
 	}
