@@ -56,7 +56,7 @@ public class MoneyManager : MonoBehaviour
 	public void GetFreeMoney()
 	{
 		RewardedAds.Instance.DirectCall(RewardedAds.AdsCase.FreeMoney, UpdateFreeMoneyButtons,
-			() => RegisterChange(BalanceData.Instance.coinsForRewardedVideo), false);
+			() => { RegisterChange(BalanceData.Instance.coinsForRewardedVideo); ShopManager.Instance.DefineCoinsButtons(); }, false);
 	}
 
 	void UpdateTexts()

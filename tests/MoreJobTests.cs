@@ -146,6 +146,8 @@ public class MoreJobTests
 		var screen = Player.Screen;
 		Assert.DoesNotContain("Free Coins", screen);
 		Assert.Contains($"Coins: \"{coins + 500}\"", screen);
+		Assert.Contains("Price: \"100\"", screen);
+		Assert.DoesNotContain("NOT ENOUGH COINS", screen);
 		Assert.Equal(10, Host.Log.Count(l => l == "AdNetwork: rewarded video shown"));
 		var times = Enumerable.Range(0, 10).Select(i => PlayerPrefs.GetString("Reward_Time_" + i, null)).ToArray();
 		Assert.DoesNotContain(times, t => t == null);
