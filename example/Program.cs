@@ -1,6 +1,8 @@
 // The host's part: starts the game's scene, runs the player loop and turns typed lines into a player's input.
 using System;
 using System.Globalization;
+using System.Linq;
+using System.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -20,6 +22,7 @@ public static class Program
 	/// <summary>Loads the game's scene and runs its first frame, as Unity does at start.</summary>
 	public static void Start()
 	{
+		heard = 0;
 		GameScene.Register();
 		SceneManager.LoadScene(GameScene.BuildIndex);
 		Host.Frame();
@@ -83,7 +86,7 @@ public static class Program
 				break;
 			case "show":
 				Host.Frame();
-				output = Host.Screen() + Status();
+				output = Host.Screen() + Status() + World();
 				break;
 			default:
 				return $"unknown command \"{words[0]}\"\n";
@@ -114,5 +117,27 @@ public static class Program
 			index++;
 		}
 		return $"car: block {nearest} of {index}, {best:0.0} m over it, speed {body.GetComponent<Rigidbody>().velocity.magnitude:0.0} m/s\n";
+	}
+
+	static int heard;
+
+	// What the player sees of the camera and the sky, and hears: the music and loops playing, and the sounds played since the last show.
+	static string World()
+	{
+		var camera = Camera.main.transform;
+		var sb = new StringBuilder().AppendLine($"camera: at {camera.position}, yaw {camera.eulerAngles.y:0.0}");
+		var planet = Sky.PlanetSetup.Current;
+		if (planet != null)
+		{
+			var globe = planet.globes.First(g => g.gameObject.activeSelf).transform;
+			sb.Append($"sky: {RenderSettings.skybox.name}, fog {RenderSettings.fogColor} from {RenderSettings.fogStartDistance:0} to {RenderSettings.fogEndDistance:0} m, ")
+				.AppendLine($"track {planet.trackTexture.material.mainTexture.name}, globe {globe.name}" + string.Concat(globe.Cast<Transform>().Select(t => $", {t.name} at x {t.localPosition.x:0.00}")));
+		}
+		var playing = UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying).Select(s => $"{s.clip.name} volume {s.volume:0.00} pitch {s.pitch:0.00}").ToList();
+		var played = Host.Sounds.Skip(heard).GroupBy(s => (s.clip.name, s.volume)).Select(g => $"{g.Key.name} volume {g.Key.volume:0.00}" + (g.Count() > 1 ? $" x{g.Count()}" : "")).ToList();
+		heard = Host.Sounds.Count;
+		if (playing.Count > 0) sb.AppendLine("playing: " + string.Join(", ", playing));
+		if (played.Count > 0) sb.AppendLine("played: " + string.Join(", ", played));
+		return sb.ToString();
 	}
 }

@@ -36,7 +36,8 @@ namespace UnityEngine
 			var go = target as GameObject ?? (target as Component)?.gameObject;
 			if (go) go.transform.root.gameObject.kept = true;
 		}
-		public static T FindObjectOfType<T>() where T : Object => Host.LiveObjects().SelectMany(g => g.components).OfType<T>().FirstOrDefault();
+		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+		public static T[] FindObjectsOfType<T>() where T : Object => Host.LiveObjects().SelectMany(g => g.components).OfType<T>().ToArray();
 	}
 
 	public sealed class GameObject : Object
