@@ -52,7 +52,7 @@ public static class AsyncUtility
 
 			onComplete?.Invoke();
 		}
-		catch { }
+		catch (Exception e) { UnityEngine.Debug.LogException(e); }
 		finally
 		{
 			// Unsubscribed even when a callback throws.

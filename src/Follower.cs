@@ -44,6 +44,8 @@ public class Follower : MonoBehaviour
     /// </summary>
     private static void RequestFollow(Follower follower)
     {
+        if (requests is null)
+            RegisterOrder(follower, 0);
         if (!requests.ContainsKey(follower))
             requests.Add(follower, true);
         else
@@ -53,9 +55,9 @@ public class Follower : MonoBehaviour
         if (!orderedFollowers.Contains(follower))
             RegisterOrder(follower, 0);
 
-        // Followers whose target was cleared do not block the pass. Flags are reset afterwards so
-        // the next frame waits for everyone again.
-        if (requests.All(r => r.Key.target == null || r.Value))
+        // Followers whose target was cleared, or that are disabled, do not block the pass. Flags are
+        // reset afterwards so the next frame waits for everyone again.
+        if (requests.All(r => r.Key.target == null || r.Value || !r.Key.isActiveAndEnabled))
             orderedFollowers.ForEach(x =>
             {
                 x.Follow();
@@ -87,6 +89,7 @@ public class Follower : MonoBehaviour
     /// </summary>
     public void Kill() { SetTarget(null, Ignore.None); }
 
+    private void OnDestroy() { Kill(); }
     private void LateUpdate()
     {
         if(target != null)

@@ -337,10 +337,10 @@ public class PlayerController : EscapeBehaviour
                 this.EnginePitch = 0f;
 
                 explosionSound.Execute();
+                Disable();
                 OnLose?.Invoke();
 
-                // Returning here skips steering while the body is inactive. Update keeps running,
-                // so OnLose may fire again in later frames.
+                // Returning here skips steering while the body is inactive.
                 return;
             }
         }
@@ -464,6 +464,7 @@ public class PlayerController : EscapeBehaviour
                 SetSmokeLevel(0);
                 this.EnginePitch = 0f;
 
+                Disable();
                 OnLose?.Invoke();
             }
         }

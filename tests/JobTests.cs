@@ -168,6 +168,13 @@ public class JobTests
 		Assert.Equal(2, Count("Analytics: OutLevel 1"));
 		Assert.Equal(2, Count("AdNetwork: interstitial shown"));
 		Assert.Empty(Host.Errors);
+
+		// Off the track with no screen to stop it, the car still explodes and loses only once.
+		int losses = 0;
+		PlayerController.Instance.OnLose = () => losses++;
+		Player.Do("wait 3.5", "touch 540 500", "touch 40 500", "wait 3", "release");
+		Assert.Equal(1, losses);
+		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]

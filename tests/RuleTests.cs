@@ -262,6 +262,15 @@ public class RuleTests
 	{
 		Host.Reset();
 		var target = new GameObject("Target").transform;
+		// As in a new program: the first follower to ask has never been given an order.
+		foreach (var name in new[] { "followersWithOrder", "orderedFollowers", "requests" })
+			typeof(Follower).GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		var unordered = new GameObject("U").AddComponent<Follower>();
+		unordered.SetTarget(target, Follower.Ignore.None);
+		target.position = Vector3.one;
+		Host.Frame();
+		Assert.Equal(Vector3.one, unordered.transform.position);
+		Assert.Empty(Host.Errors);
 		var (second, first, flat) = (new GameObject("2").AddComponent<Follower>(), new GameObject("1").AddComponent<Follower>(), new GameObject("F").AddComponent<Follower>());
 		second.SetTarget(first.transform, Follower.Ignore.None);
 		second.SetOrder(1);
@@ -280,5 +289,18 @@ public class RuleTests
 		Host.Frame();
 		Assert.True(Vector3.Distance(new Vector3(1f, 2f, 3f), second.transform.position) < 1e-4f);
 		Assert.True(Vector3.Distance(new Vector3(4f, 5f, 4f), flat.transform.position) < 1e-4f);
+		// A disabled or destroyed follower with its target still set holds up no one.
+		flat.enabled = false;
+		Host.Frame();
+		target.position = new Vector3(5f, 5f, 5f);
+		Host.Frame();
+		Assert.Equal(new Vector3(5f, 5f, 5f), first.transform.position);
+		flat.enabled = true;
+		Host.Frame();
+		Object.Destroy(flat.gameObject);
+		Host.Frame();
+		target.position = new Vector3(6f, 6f, 6f);
+		Host.Frame();
+		Assert.Equal(new Vector3(6f, 6f, 6f), first.transform.position);
 	}
 }
