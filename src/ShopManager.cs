@@ -95,7 +95,7 @@ public class ShopManager : MonoBehaviour
 	private BufferElement[] m_sideBuffer;
 	private int[] m_itemIndices;
 	private ShopScreen.ScreenState m_screenState;
-	private int? m_LastSelectedItemIndex;
+	private int? m_lastSelectedItemIndex;
 	private int? m_lastAppliedItemIndex;
 	private int itemsUnlocked;
 	private bool needFlipOffset;
@@ -195,19 +195,19 @@ public class ShopManager : MonoBehaviour
 	{
 		get
 		{
-			if (!m_LastSelectedItemIndex.HasValue)
+			if (!m_lastSelectedItemIndex.HasValue)
 			{
-				m_LastSelectedItemIndex = LastAppliedItemIndex;
+				m_lastSelectedItemIndex = LastAppliedItemIndex;
 			}
-			return m_LastSelectedItemIndex.Value;
+			return m_lastSelectedItemIndex.Value;
 		}
 		set
 		{
 			// Clearing the cached indices only on a real change makes the next ItemIndices read
 			// rebuild the neighbour window.
-			if (m_LastSelectedItemIndex != value)
+			if (m_lastSelectedItemIndex != value)
 			{
-				m_LastSelectedItemIndex = value;
+				m_lastSelectedItemIndex = value;
 				m_itemIndices = null;
 			}
 		}
@@ -234,10 +234,9 @@ public class ShopManager : MonoBehaviour
 	}
 	private void UpdateTextures()
 	{
-		foreach (var itemLink in ItemLinks)
+		foreach (var (bufferElement, itemIndex) in ItemLinks)
 		{
-			var (bufferElement, num) = itemLink;
-			bufferElement.SetTexture(Items[num].texture, Items[num].IsLocked);
+			bufferElement.SetTexture(Items[itemIndex].texture, Items[itemIndex].IsLocked);
 		}
 	}
 	private void UpdateLayout()
@@ -247,22 +246,22 @@ public class ShopManager : MonoBehaviour
 		// initialDragOffset moves the opposite way so an ongoing drag stays continuous.
 		if (needFlipOffset)
 		{
-			bool flag = false;
-			while (currentOffset < (0f - xInterval) / 2f)
+			bool stepped = false;
+			while (currentOffset < -xInterval / 2f)
 			{
 				currentOffset += xInterval;
 				initialDragOffset -= xInterval;
-				flag = true;
+				stepped = true;
 				LastSelectedItemIndex = (LastSelectedItemIndex + 1) % Items.Count;
 			}
 			while (currentOffset > xInterval / 2f)
 			{
 				currentOffset -= xInterval;
 				initialDragOffset += xInterval;
-				flag = true;
+				stepped = true;
 				LastSelectedItemIndex = (LastSelectedItemIndex - 1 + Items.Count) % Items.Count;
 			}
-			if (flag)
+			if (stepped)
 			{
 				UpdateTextures();
 				if (ScreenState == ShopScreen.ScreenState.Normal)
@@ -290,10 +289,10 @@ public class ShopManager : MonoBehaviour
 		itemsUnlocked = ItemsData.Instance.units.Count((ItemsData.Unit x) => !x.IsLocked);
 		ItemsData.Instance.units.ForEach(delegate(ItemsData.Unit x)
 		{
-			x.OnSetLock += delegate(bool flag)
+			x.OnSetLock += delegate(bool isLocked)
 			{
 				// Only unlocks are counted; relocking never decrements.
-				itemsUnlocked += ((!flag) ? 1 : 0);
+				itemsUnlocked += !isLocked ? 1 : 0;
 			};
 		});
 	}
@@ -338,7 +337,7 @@ public class ShopManager : MonoBehaviour
 			needFlipOffset = false;
 			// A locked target means a purchase roll; an unlocked one means the player could not
 			// afford a new item.
-			bool flag = Items[rollTargetIndex].IsLocked;
+			bool isPurchase = Items[rollTargetIndex].IsLocked;
 			Sequence sequence = DOTween.Sequence();
 			sequence.Insert(0f, DOTween.To(() => rollSpeed, delegate(float x)
 			{
@@ -349,10 +348,9 @@ public class ShopManager : MonoBehaviour
 				currentOffset = x;
 				UpdateLayout();
 			}, 0f, releaseFocusTime).SetEase(releaseFocusEase));
-			if (flag)
+			if (isPurchase)
 			{
-				BufferElement[] sideBuffer = SideBuffer;
-				foreach (BufferElement bufferElement in sideBuffer)
+				foreach (BufferElement bufferElement in SideBuffer)
 				{
 					sequence.Insert(0.5f, bufferElement.DOFade(0f, releaseFocusTime));
 				}
@@ -384,36 +382,30 @@ public class ShopManager : MonoBehaviour
 	{
 		// shopPrices is indexed by unlocked count minus one, so with three items unlocked the
 		// price is shopPrices[2]. Zero unlocked items gives index -1.
-		int num = BalanceData.Instance.shopPrices[itemsUnlocked - 1];
-		int shopPriceLimit = BalanceData.Instance.shopPriceLimit;
-		int currency = MoneyManager.Instance.Currency;
+		int price = BalanceData.Instance.shopPrices[itemsUnlocked - 1];
 		// A price at or above shopPriceLimit is treated as no further purchases, showing only the
 		// empty buttons.
-		bool num2 = num < shopPriceLimit;
-		bool flag = currency >= num;
-		GameObject[] array = enoughCoinsShopButtons;
-		foreach (GameObject gameObject in array)
+		bool canBuyMore = price < BalanceData.Instance.shopPriceLimit;
+		bool enoughCoins = MoneyManager.Instance.Currency >= price;
+		foreach (GameObject button in enoughCoinsShopButtons)
 		{
-			gameObject.SetActive(num2 && flag);
+			button.SetActive(canBuyMore && enoughCoins);
 		}
-		array = notEnoughCoinsShopButtons;
-		foreach (GameObject gameObject2 in array)
+		foreach (GameObject button in notEnoughCoinsShopButtons)
 		{
-			gameObject2.SetActive(num2 && !flag);
+			button.SetActive(canBuyMore && !enoughCoins);
 		}
-		array = emptyCoinsShopButtons;
-		foreach (GameObject gameObject3 in array)
+		foreach (GameObject button in emptyCoinsShopButtons)
 		{
-			gameObject3.SetActive(!num2);
+			button.SetActive(!canBuyMore);
 		}
-		if (!num2)
+		if (!canBuyMore)
 		{
 			return;
 		}
-		Text[] array2 = coinsShopTexts;
-		foreach (Text text in array2)
+		foreach (Text text in coinsShopTexts)
 		{
-			text.text = num.ToString();
+			text.text = price.ToString();
 		}
 	}
 	public void SelectDefault()
@@ -452,8 +444,8 @@ public class ShopManager : MonoBehaviour
 		UpdateLayout();
 		// With enough coins and any locked item left, a random locked item is the target;
 		// otherwise a random unlocked one, so the roll ends without a purchase.
-		bool flag = MoneyManager.Instance.Currency >= BalanceData.Instance.shopPrices[itemsUnlocked - 1];
-		bool rollNewStuff = flag && Items.Any((ItemsData.Unit x) => x.IsLocked);
+		bool enoughCoins = MoneyManager.Instance.Currency >= BalanceData.Instance.shopPrices[itemsUnlocked - 1];
+		bool rollNewStuff = enoughCoins && Items.Any((ItemsData.Unit x) => x.IsLocked);
 		rollTargetIndex = Items.IndexOf(Items.Where((ItemsData.Unit x) => rollNewStuff ? x.IsLocked : (!x.IsLocked)).OrderBy((ItemsData.Unit _) => Random.value).First());
 		searchingRollTarget = false;
 		Sequence sequence = DOTween.Sequence();
@@ -487,8 +479,7 @@ public class ShopManager : MonoBehaviour
 		needSelection = true;
 		ScreenState = ShopScreen.ScreenState.Normal;
 		playButton.interactable = true;
-		BufferElement[] sideBuffer = SideBuffer;
-		foreach (BufferElement bufferElement in sideBuffer)
+		foreach (BufferElement bufferElement in SideBuffer)
 		{
 			bufferElement.DOFade(1f, 0.2f);
 		}
@@ -543,15 +534,15 @@ public class ShopManager : MonoBehaviour
 		// Fling inertia is the mean per-event change over the buffered positions. With positions
 		// 0, 10, 30 it is 15 per frame. A single buffered sample leaves the list empty, and
 		// Average throws.
-		float num = manualOffsetsBuffer.Dequeue();
-		List<float> list = new List<float>(inertiaBufferSize);
+		float previous = manualOffsetsBuffer.Dequeue();
+		List<float> deltas = new List<float>(inertiaBufferSize);
 		while (manualOffsetsBuffer.Count > 0)
 		{
-			float num2 = manualOffsetsBuffer.Dequeue();
-			list.Add(num2 - num);
-			num = num2;
+			float current = manualOffsetsBuffer.Dequeue();
+			deltas.Add(current - previous);
+			previous = current;
 		}
-		normalInertia = list.Average();
+		normalInertia = deltas.Average();
 		if (Mathf.Abs(normalInertia) < minInertia)
 		{
 			EndDragAutoFocus();
@@ -580,7 +571,7 @@ public class ShopManager : MonoBehaviour
 			// toward centre and ease back.
 			if (Mathf.Abs(clickX) > xClickRange)
 			{
-				currentOffset = 0f - clickX;
+				currentOffset = -clickX;
 				UpdateLayout();
 				playButton.interactable = !Items[LastSelectedItemIndex].IsLocked;
 				DOTween.To(() => currentOffset, delegate(float x)
