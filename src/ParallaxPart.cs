@@ -8,13 +8,13 @@ public class ParallaxPart : MonoBehaviour
 	private void OnEnable()
 	{
 		// Places the part at a random x in [xMin, xMax) as its origin each time it is enabled.
-		base.transform.localPosition = base.transform.localPosition.YZ(Random.Range(xMin, xMax));
-		xOrigin = base.transform.localPosition.x;
+		transform.localPosition = transform.localPosition.YZ(Random.Range(xMin, xMax));
+		xOrigin = transform.localPosition.x;
 	}
 	public void MoveToX(float newX)
 	{
 		// Shifts by the given amount scaled by speedMod, so parts with different speedMod move at
 		// different parallax rates.
-		base.transform.localPosition = base.transform.localPosition.YZ(xOrigin + newX * speedMod);
+		transform.localPosition = transform.localPosition.YZ(xOrigin + newX * speedMod);
 	}
 }

@@ -35,7 +35,7 @@ public class Sky : MonoBehaviour
 		{
 			if (m_instance == null)
 			{
-				m_instance = UnityEngine.Object.FindObjectOfType<Sky>();
+				m_instance = FindObjectOfType<Sky>();
 			}
 			return m_instance;
 		}
@@ -44,13 +44,13 @@ public class Sky : MonoBehaviour
 	{
 		// Only planets with at least one globe are eligible; random ordering then picks one
 		// uniformly.
-		IOrderedEnumerable<PlanetSetup> source = from x in planets
+		IOrderedEnumerable<PlanetSetup> candidates = from x in planets
 			where x.globes != null && x.globes.Length != 0
 			orderby UnityEngine.Random.value
 			select x;
-		if (source.Count() > 0)
+		if (candidates.Count() > 0)
 		{
-			source.First().Apply();
+			candidates.First().Apply();
 		}
 	}
 }

@@ -13,32 +13,29 @@ public class SkyGlobe : MonoBehaviour
 		if (activeGlobe != null)
 		{
 			activeGlobe.follower.Kill();
-			activeGlobe.gameObject.SetActive(value: false);
+			activeGlobe.gameObject.SetActive(false);
 		}
 		if (parallaxParts == null)
 		{
 			// Built once from direct children; a child without a ParallaxPart yields null and
 			// would fail in OnFollow.
-			parallaxParts = base.transform.Cast<Transform>().Select((Transform tr) => tr.GetComponent<ParallaxPart>())
+			parallaxParts = transform.Cast<Transform>().Select(tr => tr.GetComponent<ParallaxPart>())
 				.ToList();
 		}
-		follower = base.gameObject.GetComponent<Follower>() ?? base.gameObject.AddComponent<Follower>();
+		follower = gameObject.GetComponent<Follower>() ?? gameObject.AddComponent<Follower>();
 		follower.SetTarget(skyCameraTr, Follower.Ignore.Rotation_X | Follower.Ignore.Rotation_Z);
 		follower.SetOrder(1);
 		follower.SetCallback(OnFollow);
 		activeGlobe = this;
-		activeGlobe.gameObject.SetActive(value: true);
+		activeGlobe.gameObject.SetActive(true);
 	}
 	private void OnFollow()
 	{
-		float num = 0f - base.transform.localEulerAngles.y;
+		float offset = -transform.localEulerAngles.y;
 		// Maps the yaw into -180..180 so the parallax does not jump at the wrap, then scales it by
 		// 0.01. For example, a yaw of 30 gives -30, then -0.3.
-		num = ((!(num > 180f)) ? ((!(num < -180f)) ? num : (num + 360f)) : (num - 360f));
-		num *= 0.01f;
-		parallaxParts.ForEach(delegate(ParallaxPart s)
-		{
-			s.MoveToX(num);
-		});
+		offset = offset > 180f ? offset - 360f : offset < -180f ? offset + 360f : offset;
+		offset *= 0.01f;
+		parallaxParts.ForEach(part => part.MoveToX(offset));
 	}
 }

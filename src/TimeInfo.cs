@@ -19,7 +19,7 @@ public class TimeInfo : MonoBehaviour
 		{
 			if (m_instance == null)
 			{
-				m_instance = UnityEngine.Object.FindObjectOfType<TimeInfo>();
+				m_instance = FindObjectOfType<TimeInfo>();
 				// Init runs only on first lookup, so the stored history loads lazily.
 				m_instance.Init();
 			}
@@ -46,41 +46,41 @@ public class TimeInfo : MonoBehaviour
 		// load.
 		for (int i = 0; i < maxFreeMoneyOffersPerDay; i++)
 		{
-			string text = rewardedVideoPrefsKeyPrefix + i;
-			if (PlayerPrefs.HasKey(text))
+			string key = rewardedVideoPrefsKeyPrefix + i;
+			if (PlayerPrefs.HasKey(key))
 			{
-				DateTime dateTime = DateTime.Parse(PlayerPrefs.GetString(text), provider);
-				if ((startupTime - dateTime).TotalHours < 24.0)
+				DateTime showTime = DateTime.Parse(PlayerPrefs.GetString(key), provider);
+				if ((startupTime - showTime).TotalHours < 24.0)
 				{
-					rewardedVideoTimes.Add(i, dateTime);
+					rewardedVideoTimes.Add(i, showTime);
 				}
 			}
 		}
 	}
 	private void UpdateRewardedVideoTimes(DateTime? refNow = null)
 	{
-		DateTime dateTime = refNow ?? DateTime.UtcNow;
-		foreach (int item in new List<int>(rewardedVideoTimes.Keys))
+		DateTime now = refNow ?? DateTime.UtcNow;
+		foreach (int slot in new List<int>(rewardedVideoTimes.Keys))
 		{
 			// Entries older than 24 hours are removed, which frees their slot numbers for reuse.
-			if ((dateTime - rewardedVideoTimes[item]).TotalHours > 24.0)
+			if ((now - rewardedVideoTimes[slot]).TotalHours > 24.0)
 			{
-				rewardedVideoTimes.Remove(item);
+				rewardedVideoTimes.Remove(slot);
 			}
 		}
 		Debug.Log("TimeInfo: " + rewardedVideoTimes.Count + " free-money-videos shown in 24h");
 	}
 	private void NoticeRewardedVideoShow()
 	{
-		DateTime dateTime = DateTime.UtcNow;
-		UpdateRewardedVideoTimes(dateTime);
+		DateTime now = DateTime.UtcNow;
+		UpdateRewardedVideoTimes(now);
 		// Stores the show in the first free slot. When all slots are full nothing is recorded.
 		for (int i = 0; i < maxFreeMoneyOffersPerDay; i++)
 		{
 			if (!rewardedVideoTimes.ContainsKey(i))
 			{
-				rewardedVideoTimes.Add(i, dateTime);
-				PlayerPrefs.SetString(rewardedVideoPrefsKeyPrefix + i, dateTime.ToString(provider));
+				rewardedVideoTimes.Add(i, now);
+				PlayerPrefs.SetString(rewardedVideoPrefsKeyPrefix + i, now.ToString(provider));
 				break;
 			}
 		}
