@@ -172,7 +172,7 @@ public class ShopManager : MonoBehaviour
 	/// <summary>
 	/// Pairs each slot with the item index it currently shows.
 	/// </summary>
-	private IEnumerable<(BufferElement, int)> ItemLinks => Buffer.Zip(ItemIndices, (BufferElement x, int y) => (x, y));
+	private IEnumerable<(BufferElement, int)> ItemLinks => Buffer.Zip(ItemIndices, (element, itemIndex) => (element, itemIndex));
 	private ShopScreen.ScreenState ScreenState
 	{
 		get
@@ -185,7 +185,7 @@ public class ShopManager : MonoBehaviour
 			// Every state change kills tweens with this as id, such as the auto-focus and click
 			// tweens.
 			DOTween.Kill(this);
-			stateExclusives.ForEach(delegate(ShopScreen.StateExclusiveSetup x)
+			stateExclusives.ForEach(x =>
 			{
 				x.CheckState(value);
 			});
@@ -219,7 +219,7 @@ public class ShopManager : MonoBehaviour
 			if (!m_lastAppliedItemIndex.HasValue)
 			{
 				// Defaults to the first unlocked item; First throws if every item is locked.
-				m_lastAppliedItemIndex = PlayerPrefsUtility.Get("Last_Applied_Item_Index", Items.IndexOf(Items.First((ItemsData.Unit x) => !x.IsLocked)));
+				m_lastAppliedItemIndex = PlayerPrefsUtility.Get("Last_Applied_Item_Index", Items.IndexOf(Items.First(x => !x.IsLocked)));
 			}
 			return m_lastAppliedItemIndex.Value;
 		}
@@ -286,10 +286,10 @@ public class ShopManager : MonoBehaviour
 	private void Start()
 	{
 		manualOffsetsBuffer = new Queue<float>(inertiaBufferSize);
-		itemsUnlocked = ItemsData.Instance.units.Count((ItemsData.Unit x) => !x.IsLocked);
-		ItemsData.Instance.units.ForEach(delegate(ItemsData.Unit x)
+		itemsUnlocked = ItemsData.Instance.units.Count(x => !x.IsLocked);
+		ItemsData.Instance.units.ForEach(x =>
 		{
-			x.OnSetLock += delegate(bool isLocked)
+			x.OnSetLock += isLocked =>
 			{
 				// Only unlocks are counted; relocking never decrements.
 				itemsUnlocked += !isLocked ? 1 : 0;
@@ -339,11 +339,11 @@ public class ShopManager : MonoBehaviour
 			// afford a new item.
 			bool isPurchase = Items[rollTargetIndex].IsLocked;
 			Sequence sequence = DOTween.Sequence();
-			sequence.Insert(0f, DOTween.To(() => rollSpeed, delegate(float x)
+			sequence.Insert(0f, DOTween.To(() => rollSpeed, x =>
 			{
 				rollSpeed = x;
 			}, 0f, inertiaTime).SetEase(Ease.Linear));
-			sequence.Insert(inertiaTime, DOTween.To(() => currentOffset, delegate(float x)
+			sequence.Insert(inertiaTime, DOTween.To(() => currentOffset, x =>
 			{
 				currentOffset = x;
 				UpdateLayout();
@@ -356,7 +356,7 @@ public class ShopManager : MonoBehaviour
 				}
 				sequence.Insert(inertiaTime + releaseFocusTime, eZero.DOScale(scaleEnhanced, enhanceTime).SetEase(enhanceEase));
 				sequence.Insert(inertiaTime + releaseFocusTime, eZero.DOPosY(yEnhanced, enhanceTime).SetEase(enhanceEase));
-				sequence.InsertCallback(inertiaTime + releaseFocusTime + enhanceTime, delegate
+				sequence.InsertCallback(inertiaTime + releaseFocusTime + enhanceTime, () =>
 				{
 					ScreenState = ShopScreen.ScreenState.NewItem;
 					// The price is read before unlocking; itemsUnlocked grows once IsLocked is
@@ -370,7 +370,7 @@ public class ShopManager : MonoBehaviour
 			}
 			else
 			{
-				sequence.InsertCallback(inertiaTime + releaseFocusTime, delegate
+				sequence.InsertCallback(inertiaTime + releaseFocusTime, () =>
 				{
 					ToNormalState();
 					cantBuySound.Execute();
@@ -445,29 +445,29 @@ public class ShopManager : MonoBehaviour
 		// With enough coins and any locked item left, a random locked item is the target;
 		// otherwise a random unlocked one, so the roll ends without a purchase.
 		bool enoughCoins = MoneyManager.Instance.Currency >= BalanceData.Instance.shopPrices[itemsUnlocked - 1];
-		bool rollNewStuff = enoughCoins && Items.Any((ItemsData.Unit x) => x.IsLocked);
-		rollTargetIndex = Items.IndexOf(Items.Where((ItemsData.Unit x) => rollNewStuff ? x.IsLocked : (!x.IsLocked)).OrderBy((ItemsData.Unit _) => Random.value).First());
+		bool rollNewStuff = enoughCoins && Items.Any(x => x.IsLocked);
+		rollTargetIndex = Items.IndexOf(Items.Where(x => rollNewStuff ? x.IsLocked : (!x.IsLocked)).OrderBy(_ => Random.value).First());
 		searchingRollTarget = false;
 		Sequence sequence = DOTween.Sequence();
 		sequence.Insert(0f, eZero.DOScale(scaleDefault, 0.2f));
 		sequence.Insert(0f, eZero.DOPosY(yDefault, 0.2f));
-		sequence.InsertCallback(0.2f, delegate
+		sequence.InsertCallback(0.2f, () =>
 		{
 			freeRollSound.Execute();
 		});
-		sequence.Insert(0.2f, DOTween.To(() => rollSpeed, delegate(float x)
+		sequence.Insert(0.2f, DOTween.To(() => rollSpeed, x =>
 		{
 			rollSpeed = x;
 			UpdateLayout();
 		}, maxSpeed, speedingTime).SetEase(Ease.Linear));
-		sequence.Insert(0.2f + speedingTime + freeRollingTime, DOTween.To(() => rollSpeed, delegate(float x)
+		sequence.Insert(0.2f + speedingTime + freeRollingTime, DOTween.To(() => rollSpeed, x =>
 		{
 			rollSpeed = x;
 			UpdateLayout();
 		}, lowSpeed, slowingTime).SetEase(Ease.Linear));
 		// Searching starts 0.1 before the slowdown finishes, while the strip still has lowSpeed to
 		// reach the target.
-		sequence.InsertCallback(0.1f + speedingTime + freeRollingTime + slowingTime, delegate
+		sequence.InsertCallback(0.1f + speedingTime + freeRollingTime + slowingTime, () =>
 		{
 			searchingRollTarget = true;
 		});
@@ -493,7 +493,7 @@ public class ShopManager : MonoBehaviour
 	public void TestAutoFreeRoll()
 	{
 		// Sets up the next SelectDefault to either roll automatically or play the can't-buy sound.
-		needAutoFreeRoll = MoneyManager.Instance.Currency >= BalanceData.Instance.shopPrices[itemsUnlocked - 1] && Items.Any((ItemsData.Unit x) => x.IsLocked);
+		needAutoFreeRoll = MoneyManager.Instance.Currency >= BalanceData.Instance.shopPrices[itemsUnlocked - 1] && Items.Any(x => x.IsLocked);
 		if (!needAutoFreeRoll)
 		{
 			needPlaySoundCantBuy = true;
@@ -553,7 +553,7 @@ public class ShopManager : MonoBehaviour
 		// Play is allowed only when the focused item is unlocked.
 		playButton.interactable = !Items[LastSelectedItemIndex].IsLocked;
 		ignoreClicks = false;
-		DOTween.To(() => currentOffset, delegate(float x)
+		DOTween.To(() => currentOffset, x =>
 		{
 			currentOffset = x;
 			UpdateLayout();
@@ -574,7 +574,7 @@ public class ShopManager : MonoBehaviour
 				currentOffset = -clickX;
 				UpdateLayout();
 				playButton.interactable = !Items[LastSelectedItemIndex].IsLocked;
-				DOTween.To(() => currentOffset, delegate(float x)
+				DOTween.To(() => currentOffset, x =>
 				{
 					currentOffset = x;
 					UpdateLayout();
