@@ -191,19 +191,19 @@ public class AudioManager : MonoBehaviour
 		{
 			// Otherwise an idle source takes the clip; the pool grows only when every source is
 			// playing.
-			AudioSource source1 = musicSources.FirstOrDefault(s => s.isPlaying == false);
-			if (source1 == null)
+			AudioSource freeSource = musicSources.FirstOrDefault(s => s.isPlaying == false);
+			if (freeSource == null)
 			{
-				source1 = NewAudioSource(AudioComponent.AudioType.Music);
+				freeSource = NewAudioSource(AudioComponent.AudioType.Music);
 			}
 
-			source1.clip = clip;
-			source1.volume = Mathf.Clamp01(volume01);
-			source1.bypassListenerEffects = mustBeMutedLikeSound;
-			source1.loop = isLoop;
-			source1.pitch = pitch;
+			freeSource.clip = clip;
+			freeSource.volume = Mathf.Clamp01(volume01);
+			freeSource.bypassListenerEffects = mustBeMutedLikeSound;
+			freeSource.loop = isLoop;
+			freeSource.pitch = pitch;
 
-			source1.Play();
+			freeSource.Play();
 		}
 	}
 

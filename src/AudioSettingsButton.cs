@@ -45,7 +45,7 @@ public class AudioSettingsButton : MonoBehaviour
 				Status = !AudioManager.Instance.MuteMusic;
 				break;
 			case AudioComponent.AudioType.Sound:
-				Status = !AudioManager.Instance.MuteSounds; ;
+				Status = !AudioManager.Instance.MuteSounds;
 				break;
 		}
 	}

@@ -70,14 +70,14 @@ public class LevelController : MonoBehaviour
         if (currentLevel is null)
             currentLevel = forceLevel is 0 ? PlayerPrefs.GetInt("Current_Level", 1) : forceLevel;
 
-        int LL_number = (int)currentLevel;
+        int levelNumber = (int)currentLevel;
         foreach (var text in currentLevelTexts)
-            text.text = string.Join(" ", LL_number, DLocalizationManager.Instance.GetLocalText("LVL"));
+            text.text = string.Join(" ", levelNumber, DLocalizationManager.Instance.GetLocalText("LVL"));
 
         if(levelCompleteText)
             levelCompleteText.text = string.Join(" ",
                 DLocalizationManager.Instance.GetLocalText("Level"),
-                LL_number,
+                levelNumber,
                 DLocalizationManager.Instance.GetLocalText("Complete"));
 
         // Labels are refreshed on every call, but the track is rebuilt only after CompleteLevel or
@@ -89,14 +89,14 @@ public class LevelController : MonoBehaviour
 
         // Levels past the prefab count wrap around. For example, with 10 prefabs, level 12 reuses
         // prefab index 1 and builds with false instead of true.
-        if (LL_number <= levelPrefabs.Length)
+        if (levelNumber <= levelPrefabs.Length)
         {
-            currentLevelBuilder = Instantiate(levelPrefabs[LL_number - 1], this.transform);
+            currentLevelBuilder = Instantiate(levelPrefabs[levelNumber - 1], this.transform);
             currentLevelBuilder.GetComponent<TrackBuilder>().BuildTrack(true);
         }
         else
         {
-            currentLevelBuilder = Instantiate(levelPrefabs[(LL_number - 1) % levelPrefabs.Length], this.transform);
+            currentLevelBuilder = Instantiate(levelPrefabs[(levelNumber - 1) % levelPrefabs.Length], this.transform);
             currentLevelBuilder.GetComponent<TrackBuilder>().BuildTrack(false);
         }
 

@@ -42,7 +42,7 @@ public class PseudoRandom<T, U> where T : IEnumerable<U>
 			p[i] = 1f;
 		}
 
-		pSum = (float)Count;
+		pSum = Count;
 	}
 
 	public int NextIndex
@@ -149,13 +149,13 @@ public class PseudoRandom<T, U> where T : IEnumerable<U>
 			}
 		}
 
-		bool didHavePositive = false;
+		bool hasNewNegatives = false;
 
 		int removesCnt = idxToRemove.Count();
 		if (removesCnt > 0)
 		{
 			int positivesCnt = this.p.Count(pp => pp > 0);
-			float reduce = totalReduce / (float)positivesCnt;
+			float reduce = totalReduce / positivesCnt;
 
 			for (int i = 0; i < Count; i++)
 			{
@@ -163,12 +163,12 @@ public class PseudoRandom<T, U> where T : IEnumerable<U>
 				{
 					p[i] -= reduce;
 
-					didHavePositive |= p[i] < 0;
+					hasNewNegatives |= p[i] < 0;
 				}
 			}
 		}
 
-		if (didHavePositive)
+		if (hasNewNegatives)
 			RemoveNegatives();
 	}
 
@@ -180,7 +180,7 @@ public class PseudoRandom<T, U> where T : IEnumerable<U>
 
 		// The total stays constant: {1,1,1} picking 0 gives {0,1.5,1.5}; then picking 1 gives
 		// {0.75,0,2.25}.
-		var redistribution = p[lastResult] / (float)(p.Length - 1);
+		var redistribution = p[lastResult] / (p.Length - 1);
 
 		for (int i = 0; i < p.Length; i++)
 		{

@@ -44,17 +44,17 @@ public class ShopScreen : ScreenManager
 		/// </summary>
 		public void CheckState(ScreenState state)
 		{
-			var bl = this.state == state;
+			var isCurrent = this.state == state;
 			foreach (var obj in gameObjects)
 			{
-				obj.SetActive(bl);
+				obj.SetActive(isCurrent);
 			}
 			DOTween.Kill(this, true);
 			foreach (var group in canvasGroups)
 			{
 				// Shown groups accept input only once fully visible, while hidden groups stop
 				// input at once.
-				if (bl)
+				if (isCurrent)
 				{
 					group.DOFade(1, ALPHA_FADE_TIME).SetId(this).OnComplete(() =>
 					{
