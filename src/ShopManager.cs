@@ -322,7 +322,7 @@ public class ShopManager : MonoBehaviour
 		{
 			// FreeRoll: the strip moves left at rollSpeed until the searching phase lands on the
 			// target item.
-			if (ScreenState != ShopScreen.ScreenState.FreeRoll || !(rollSpeed > 0f))
+			if (ScreenState != ShopScreen.ScreenState.FreeRoll || rollSpeed <= 0f)
 			{
 				return;
 			}
